@@ -124,8 +124,8 @@ internal sealed class PetPortalTrigger : MonoBehaviour
         if (!zones.GetGlobalKey(GlobalKeys.NoPortals)) return true;
         RandEventSystem? randomEvents = RandEventSystem.instance;
         return (!randomEvents || randomEvents.GetBossEvent() == null) &&
-               (!zones.GetGlobalKey(GlobalKeys.PlayerEvents, out float firework) ||
-                firework <= 0f);
+               (!zones.GetGlobalKey(GlobalKeys.PlayerEvents, out float playerEvents) ||
+                playerEvents <= 0f);
     }
     /// <summary>
     /// If the destination area is loaded, the live object is moved so physics continues there;

@@ -59,11 +59,10 @@ internal sealed class PetPortalTrigger : MonoBehaviour
             !pet.TryGetComponent(out ZNetView view) || !view.IsOwner() || pet.IsDead()) return;
         float now = Time.time;
         if (RecentTrips.TryGetValue(pet, out Cooldown? recent) && recent.Until > now) return;
-        bool tamed = pet.IsTamed();
         pet.TryGetComponent(out Tameable? tameable);
         // A missing Tameable passes zeros, so it never blocks on its own; a creature with unsummon
         // distance 0 and logout seconds 0 passes, while distance 50 fails.
-        if (!PortalRules.CanTravel(tamed, tameable ? tameable.m_unsummonDistance : 0f, tameable ? tameable.m_unsummonOnOwnerLogoutSeconds : 0f)) return;
+        if (!PortalRules.CanTravel(pet.IsTamed(), tameable ? tameable.m_unsummonDistance : 0f, tameable ? tameable.m_unsummonOnOwnerLogoutSeconds : 0f)) return;
         ZoneSystem? zones = ZoneSystem.instance;
         ZNetScene? scene = ZNetScene.instance;
         ZDOMan? manager = ZDOMan.instance;
